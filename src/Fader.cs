@@ -21,13 +21,13 @@ public class Fader : MonoBehaviour
         {
             return;
         }
-        DontDestroyOnLoad(gameObject);
         if(!isFadeIn)
         {
             alpha = Mathf.Clamp01(alpha + fadeDamp * Time.deltaTime);
             if(alpha == 1f)
             {
                 isFadeIn = true;
+                DontDestroyOnLoad(gameObject);
                 SceneManager.LoadScene(fadeScene);
             }
         }
