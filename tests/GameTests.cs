@@ -97,12 +97,14 @@ public class GameTests
 		Assert.Equal(100 / game.powerMax, game.powerSlider.value);
 		Enemy left = Spawn("horizontal line"), right = Spawn("horizontal line");
 		left.transform.position = new Vector3(-1, 0, -1);
-		right.transform.position = new Vector3(1, 0, -1);
+		// So close above the player that its shuriken starts overlapping it.
+		right.transform.position = player.transform.position + new Vector3(0.3f, 1.4f);
 		Draw("horizontal line");
 		Assert.Equal("double_kill", player.GetComponent<Animator>().state);
 		Assert.Equal(2, player.combo);
 		Do("wait 1");
 		Assert.Equal(2 + 2 * 2, player.shurikens);
+		Assert.DoesNotContain("Exception", Log.ToString());
 		Draw("magnet");
 		Assert.Equal(1, player.combo);
 		Do("wait 0.5");

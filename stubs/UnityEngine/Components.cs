@@ -37,19 +37,12 @@ namespace UnityEngine
 	public class LineRenderer : Component
 	{
 		public Color startColor = Color.white, endColor = Color.white;
-		List<Vector3> positions = new List<Vector3>();
 
-		public void SetVertexCount(int count)
-		{
-			while (positions.Count < count)
-				positions.Add(Vector3.zero);
-			positions.RemoveRange(count, positions.Count - count);
-		}
-
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public class Animator : Component
 	{
@@ -67,13 +60,13 @@ namespace UnityEngine
 	public class AudioSource : Component
 	{
 		float level = 1f;
-		public bool mute, isPlaying;
+		public bool mute;
 		public float pitch = 1f;
 
 		public float volume { get => level; set => level = Mathf.Clamp01(value); }
 
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip) { }
 	}
 

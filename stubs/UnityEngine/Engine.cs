@@ -57,6 +57,7 @@ namespace UnityEngine
 					b.started = true;
 					b.Call("Start");
 				}
+			Triggers();
 			Send("Update");
 			foreach (var invoke in invokes.Where(i => i.time <= Time.time).OrderBy(i => i.time).ToList())
 			{
@@ -67,7 +68,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.Where(c => c.Due).ToList())
 				c.Step();
 			coroutines.RemoveAll(c => c.done);
-			Triggers();
 			Send("OnGUI");
 			foreach (var d in doomed.Where(d => d.time <= Time.time).ToList())
 			{
@@ -206,7 +206,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 1920;
 	}
 
-	public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Application
 	{

@@ -17,8 +17,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 		public static bool operator ==(Object a, Object b) => a ? ReferenceEquals(a, b) : !b;
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public override bool Equals(object other) => ReferenceEquals(this, other);
-		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);

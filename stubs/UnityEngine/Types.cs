@@ -54,7 +54,7 @@ namespace UnityEngine
 
 	public struct Quaternion
 	{
-		public float x, y, z, w;
+		public float z, w;
 
 		public static Quaternion identity => new Quaternion { w = 1f };
 	}
@@ -73,8 +73,6 @@ namespace UnityEngine
 
 		public static Color white => new Color(1, 1, 1);
 		public static Color black => new Color(0, 0, 0);
-
-		public override string ToString() => $"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})";
 	}
 
 	public struct Color32
