@@ -56,6 +56,7 @@ public class Player : MonoBehaviour
 		{
 			Destroy(enemy.gameObject);
 			game.enemies.Remove(enemy);
+			game.enemyCounter--;
 
 			if (!immortal) 
 			{

@@ -85,8 +85,8 @@ public class ResultPage : MonoBehaviour
 
         playerLevelText.text = "Level " + playerLevel;
         playerLevelSliderText.text = playerLevelCounter + "/" + playerNextLevel;
-        playerLevelSlider.value = playerLevelCounter;
         playerLevelSlider.maxValue = playerNextLevel;
+        playerLevelSlider.value = playerLevelCounter;
 
         // Both lists must be loaded before CheckCompletedMissions, since DoAnimation and
         // DisplayMissions index into them.

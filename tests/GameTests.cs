@@ -182,7 +182,7 @@ public class GameTests
 		player.immortal = true;
 		Spawn().transform.position = player.transform.position + new Vector3(1.5f, 0);
 		Do("wait 2");
-		Assert.Equal((5, 0), (player.lives, game.enemies.Count));
+		Assert.Equal((5, 0, 0), (player.lives, game.enemies.Count, game.enemyCounter));
 		player.immortal = false;
 		player.coins = 3;
 		player.shurikens = 7;

@@ -21,10 +21,11 @@ public class ResultTests
 		Start("Main", veteran: true, coins: 60, diamonds: 2);
 		PlayerPrefs.SetInt("result shurikens", 7);
 		PlayerPrefs.SetInt("result coins", 3);
-		PlayerPrefs.SetInt("player next level", 3);
+		PlayerPrefs.SetInt("player level counter", 4);
+		PlayerPrefs.SetInt("player next level", 5);
 		Host.Start("Result");
 		Assert.Equal(("Score: 7", "3", "60", "2"), (page.shurikenTextResult.text, page.coinTextResult.text, page.coinsText.text, page.diamondsText.text));
-		Assert.Equal(("Level 0", "0/3"), (page.playerLevelText.text, page.playerLevelSliderText.text));
+		Assert.Equal(("Level 0", "4/5", 4f), (page.playerLevelText.text, page.playerLevelSliderText.text, page.playerLevelSlider.value));
 		Assert.Equal("Time freezer, Level 1", Text(page.boostsPanel.GetChild(1).GetChild(0).GetChild(0).GetChild(1).GetChild(0)));
 		Assert.True(page.buttonsPanel.gameObject.activeSelf && page.scorePanel.gameObject.activeSelf);
 	}
