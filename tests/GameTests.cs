@@ -130,7 +130,8 @@ public class GameTests
 	{
 		Start("Game", veteran: true);
 		MethodInfo generateBoost = typeof(Game).GetMethod("generateBoost", BindingFlags.NonPublic | BindingFlags.Instance);
-		player.lives = 1000;
+		// No enemy spawns, so only the boosts change the lives.
+		game.maxEnemyInScene = -1;
 		foreach (string mark in Strokes.Keys.Skip(6))
 		{
 			generateBoost.Invoke(game, null);

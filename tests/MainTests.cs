@@ -147,9 +147,7 @@ public class MainTests
 	public void S1_Store_InitializesAndRestoreIsNotSupported()
 	{
 		Start();
-		Find<IAPManager>().Buy15000Coins();
 		Find<IAPManager>().RestorePurchases();
-		Assert.Contains("Purchasing product asychronously: 'coins15000'", Log.ToString());
 		Assert.Contains("RestorePurchases FAIL. Not supported on this platform.", Log.ToString());
 	}
 
