@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: renderers, animator, audio, assets, collider, camera and GUI.
-// Nothing is drawn or played: each call keeps its last state, so a reader or a test can see it.
+// Nothing is drawn or played: the settings the game reads back (colours, sprites, animator state, mute,
+// volume) keep their last value, so a reader or a test can see it.
 using System.Collections.Generic;
 
 namespace UnityEngine
