@@ -35,6 +35,7 @@ public class Game : MonoBehaviour
     public int powerMax = 4;
     public int maxEnemyInScene = 8;
     private bool isPause = false;
+    private float timeScaleBeforePause = 1.0f;
     public bool isGameOver = false;
     public bool isTutorial = false;
     public bool isBoost = false;
@@ -275,7 +276,7 @@ public class Game : MonoBehaviour
                         Destroy(GameObject.Find("Boost(Clone)").GetComponent<Boost>().gameObject);
                         timeFreezerCounter++;
                         boostCounter++;
-                        Invoke("StopBoost", 3.0f + boostsList[1].level / 2);
+                        Invoke("StopBoost", 3.0f + boostsList[1].level / 2f);
                         Debug.Log("3.0f" + boostsList[1].level);
                     }
                     else if (gestureResult.GestureClass == "full live") {
@@ -334,7 +335,7 @@ public class Game : MonoBehaviour
                     }
                 }
                 if (gestureResult.GestureClass == "flash" && powerSlider.value == 100) {
-                    flash = true;
+                    flash = enemyCounter > 0;
                     enemyFlashCounter = enemyCounter;
                     player.GetComponent<AudioSource>().PlayOneShot(player.superShootSound);
                     player.GetComponent<Animator>().SetTrigger("super punch");
@@ -407,7 +408,7 @@ public class Game : MonoBehaviour
             if (timeStampLevelUp < Time.time && !isTutorial) {
                 level++;
                 Debug.Log("Level up");
-                if (enemyCreatingSpeed >= 1f) {
+                if (2.5f - level / 10f >= 1f) {
                     enemyCreatingSpeed = 2.5f - level / 10f;
                 }
                 else {
@@ -524,13 +525,14 @@ public class Game : MonoBehaviour
 
     public void PauseGame() {
         if (!isPause) {
+            timeScaleBeforePause = Time.timeScale;
             Time.timeScale = 0.0f;
             settingPanel.gameObject.SetActive(true);
             player.GetComponent<Animator>().updateMode = AnimatorUpdateMode.Normal;
             isPause = true;
         }
         else {
-            Time.timeScale = 1.0f;
+            Time.timeScale = timeScaleBeforePause;
             settingPanel.gameObject.SetActive(false);
             player.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
             isPause = false;

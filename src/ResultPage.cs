@@ -226,11 +226,12 @@ public class ResultPage : MonoBehaviour
 
     /// <summary>
     /// Costs 2 diamonds. Sets the chosen mission's progress to its target so DoAnimation treats it
-    /// as complete, and sets the counter to 1 so that run stops after one completion.
+    /// as complete, and sets the counter to 1 so that run stops after one completion. Does nothing
+    /// while earlier completions are still being animated.
     /// </summary>
     public void OnSkipMissionButton(int buttonId) 
     {
-        if(diamonds >= 2)
+        if(diamonds >= 2 && !PlayerPrefs.HasKey("completed missions counter"))
         {
             onGoingMissionsList[buttonId].from = onGoingMissionsList[buttonId].to;
 

@@ -73,7 +73,7 @@ public class Shuriken : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collider)
     {
-        if(collider.GetComponent<Enemy>() == enemy)
+        if(collider.GetComponent<Enemy>() == enemy && enemy.shapes.Count > 0)
         {
             // Flash mode clears every mark at once and leaves the projectile to its timed destroy;
             // otherwise the projectile is spent on the first mark.

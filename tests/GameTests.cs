@@ -79,6 +79,10 @@ public class GameTests
 		Do("wait 6");
 		Assert.Equal(2, game.level);
 		Assert.True(game.enemyCreatingSpeed < 4f);
+		game.level = 25;
+		game.maxEnemyInScene = -1;
+		Do("wait 10");
+		Assert.Equal((26, 1f), (game.level, game.enemyCreatingSpeed));
 	}
 
 	[Fact]
@@ -104,6 +108,11 @@ public class GameTests
 		Assert.Equal(2, player.combo);
 		Do("wait 1");
 		Assert.Equal(2 + 2 * 2, player.shurikens);
+		// Drawn twice before the first shuriken lands: the second finds no mark left.
+		Spawn("triangle down");
+		Draw("triangle down");
+		Draw("triangle down");
+		Do("wait 1");
 		Assert.DoesNotContain("Exception", Log.ToString());
 		Draw("magnet");
 		Assert.Equal(1, player.combo);
@@ -116,12 +125,20 @@ public class GameTests
 	{
 		Start("Game", veteran: true);
 		Enemy a = Spawn("triangle up", "vertical line"), b = Spawn("triangle down");
+		a.transform.position = new Vector3(1, -1, -1);
+		b.transform.position = new Vector3(-3.5f, 3.5f, -1);
 		game.powerSlider.value = 100;
 		Draw("flash");
+		// Drawn while the flash shurikens fly: it lands on a, already dead, before b is hit.
+		Draw("triangle up");
 		Do("wait 1");
 		Assert.False(a.isAlive || b.isAlive);
 		Assert.Empty(a.shapes);
 		Assert.Equal((0, 2, 3), (game.enemyCounter, game.powerCounter, player.shurikens));
+		Assert.False(game.flash);
+		// With no enemy to count off, flash mode would never end.
+		game.powerSlider.value = 100;
+		Draw("flash");
 		Assert.False(game.flash);
 	}
 

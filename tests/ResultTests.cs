@@ -64,12 +64,17 @@ public class ResultTests
 	[Fact]
 	public void R3_SkipMission_CompletesItForTwoDiamonds()
 	{
-		Start("Result", veteran: true, diamonds: 3);
-		Do("click ResultPage.OnSkipMissionButton 1", "wait 2.5");
-		Assert.Equal((1, 1), (Pref("diamonds"), Pref("player level counter")));
+		Start("Result", veteran: true, diamonds: 5);
+		// The second tap comes while the first completion is still shown: it does nothing.
+		Do("click ResultPage.OnSkipMissionButton 1", "click ResultPage.OnSkipMissionButton 0", "wait 2.5");
+		Assert.Equal((3, 1), (Pref("diamonds"), Pref("player level counter")));
 		Assert.DoesNotContain(new Missions().GetMissionsList("on going missions list"), m => m.id == 1);
+		Assert.Equal(3, new Missions().GetMissionsList("on going missions list").Count);
+		Assert.False(PlayerPrefs.HasKey("completed missions counter"));
 		Do("click ResultPage.OnSkipMissionButton 0", "wait 2.5");
-		Assert.Equal((1, 1), (Pref("diamonds"), Pref("player level counter")));
+		Assert.Equal((1, 2), (Pref("diamonds"), Pref("player level counter")));
+		Do("click ResultPage.OnSkipMissionButton 0", "wait 2.5");
+		Assert.Equal((1, 2), (Pref("diamonds"), Pref("player level counter")));
 	}
 
 	[Fact]
