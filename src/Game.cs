@@ -99,14 +99,14 @@ public class Game : MonoBehaviour
         }
         else {
             onGoingMissionsList = new Missions().GetMissionsList("on going missions list");
-            StartCoroutine(ShowOnGoigMissions());
+            StartCoroutine(ShowOnGoingMissions());
             boostsList = new Boosts().GetBoostsList("boosts list");
             powerMax = 20 - boostsList[0].level;
         }
-        Vector2 rightTopConner = new Vector2(1, 1);
-        Vector2 rightTopConnerInWorld = Camera.main.ViewportToWorldPoint(rightTopConner);
-        height = rightTopConnerInWorld.y * 2;
-        width = rightTopConnerInWorld.x * 2;
+        Vector2 rightTopCorner = new Vector2(1, 1);
+        Vector2 rightTopCornerInWorld = Camera.main.ViewportToWorldPoint(rightTopCorner);
+        height = rightTopCornerInWorld.y * 2;
+        width = rightTopCornerInWorld.x * 2;
 
         platform = Application.platform;
         drawArea = new Rect(0, 0, Screen.width, Screen.height);
@@ -148,7 +148,7 @@ public class Game : MonoBehaviour
             if (drawArea.Contains(virtualKeyPosition)) {
                 if (Input.GetMouseButtonDown(0)) {
                     ++strokeId;
-                    Transform gestureOnScreen = (Transform)Instantiate(gestureOnScreenPrefab, transform.position, transform.rotation);
+                    Transform gestureOnScreen = Instantiate(gestureOnScreenPrefab, transform.position, transform.rotation);
                     currentGestureLineRenderer = gestureOnScreen.GetComponent<LineRenderer>();
                     gestureLinesRenderer.Add(currentGestureLineRenderer);
                     vertexCount = 0;
@@ -161,8 +161,7 @@ public class Game : MonoBehaviour
                     currentGestureLineRenderer.SetPosition(vertexCount - 1, Camera.main.ScreenToWorldPoint(new Vector3(virtualKeyPosition.x, virtualKeyPosition.y, 3)));
                     Gesture candidate = new Gesture(points.ToArray(), string.Empty);
                     Result result = PointCloudRecognizer.Classify(candidate, trainingSet.ToArray());
-                    string temp = result.GestureClass;
-                    switch (temp) {
+                    switch (result.GestureClass) {
                         case "vertical line":
                             currentGestureLineRenderer.startColor = new Color32(101, 190, 242, 255);
                             currentGestureLineRenderer.endColor = new Color32(101, 190, 242, 255);
@@ -428,8 +427,7 @@ public class Game : MonoBehaviour
                 timeStampBoost += boostCreatingSpeed;
             }
             if (timeStampDiamond < Time.time && !isTutorial) {
-                int x = UnityEngine.Random.Range(0, 2);
-                if (x == 0)
+                if (UnityEngine.Random.Range(0, 2) == 0)
                     generateDiamond();
                 timeStampDiamond += diamondCreatingSpeed;
             }
@@ -437,10 +435,10 @@ public class Game : MonoBehaviour
     }
 
     public void startTutorial() {
-        Vector2 rightTopConner = new Vector2(1, 1);
-        Vector2 rightTopConnerInWorld = Camera.main.ViewportToWorldPoint(rightTopConner);
-        float height = rightTopConnerInWorld.y * 2;
-        float width = rightTopConnerInWorld.x * 2;
+        Vector2 rightTopCorner = new Vector2(1, 1);
+        Vector2 rightTopCornerInWorld = Camera.main.ViewportToWorldPoint(rightTopCorner);
+        float height = rightTopCornerInWorld.y * 2;
+        float width = rightTopCornerInWorld.x * 2;
         Debug.Log("Count = " + tutorialCounter);
         if (tutorialCounter < 4) {
             enemyCounter++;
@@ -564,7 +562,7 @@ public class Game : MonoBehaviour
     }
 
     public void isMissionsComleted() {
-        int missionsComleted = 0;
+        int missionsCompleted = 0;
         foreach (Missions missions in onGoingMissionsList) {
             if (missions.keyWord == "super punch") {
                 missions.from += superPunchCounter;
@@ -597,9 +595,9 @@ public class Game : MonoBehaviour
                 missions.from += player.kills;
             }
             if (missions.from >= missions.to) {
-                Debug.Log("Completed missions " + missionsComleted);
-                missionsComleted++;
-                PlayerPrefs.SetInt("completed missions counter", missionsComleted);
+                Debug.Log("Completed missions " + missionsCompleted);
+                missionsCompleted++;
+                PlayerPrefs.SetInt("completed missions counter", missionsCompleted);
                 missionCompletePanel.GetChild(0).GetComponent<Text>().text = missions.title;
                 missionCompletePanel.GetChild(1).GetComponent<Text>().text = "Mission Complete!";
                 StartCoroutine(DoAnimation());
@@ -613,7 +611,7 @@ public class Game : MonoBehaviour
         yield return new WaitForSeconds(2.5f);
     }
 
-    IEnumerator ShowOnGoigMissions() {
+    IEnumerator ShowOnGoingMissions() {
         foreach (Missions mission in onGoingMissionsList) {
             missionCompletePanel.GetChild(0).GetComponent<Text>().text = mission.title.Replace("*", mission.to.ToString());
             missionCompletePanel.GetChild(1).GetComponent<Text>().text = "Mission";
