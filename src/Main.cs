@@ -174,9 +174,9 @@ public class Main : MonoBehaviour {
 			LevelUp ();
 
 			//change mission
-			int prev = Random.Range(0, missionsList.Count());
-			onGoingMissionsList.Add (missionsList [prev]);
-			missionsList.RemoveAt (prev);
+			int index = Random.Range(0, missionsList.Count());
+			onGoingMissionsList.Add (missionsList [index]);
+			missionsList.RemoveAt (index);
 
 			//update data
 			onGoingMissionsList [buttonId].from = 0;

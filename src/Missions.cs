@@ -33,11 +33,11 @@ public class Missions
 	{
 		List<Missions> missionsList = new List<Missions> ();
 		string missionsString = PlayerPrefs.GetString (key);
-		string[] datas1 = missionsString.Split("#".ToCharArray());
+		string[] missionsJson = missionsString.Split("#".ToCharArray());
 
-		for (int i = 0; i < datas1.Length; i++) 
+		for (int i = 0; i < missionsJson.Length; i++) 
 		{
-			missionsList.Add (JsonUtility.FromJson<Missions> (datas1 [i]));
+			missionsList.Add (JsonUtility.FromJson<Missions> (missionsJson [i]));
 		}
 
 		return missionsList;

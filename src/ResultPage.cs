@@ -75,9 +75,9 @@ public class ResultPage : MonoBehaviour
 		// Shurikens
         shurikenTextResult.text = "Score: " + PlayerPrefs.GetInt("result shurikens").ToString();
         // Coins
-        coinTextResult.text = (PlayerPrefs.GetInt("result coins")).ToString();
+        coinTextResult.text = PlayerPrefs.GetInt("result coins").ToString();
         // Diamonds
-        diamondsTextResult.text = (PlayerPrefs.GetInt("result diamonds")).ToString();
+        diamondsTextResult.text = PlayerPrefs.GetInt("result diamonds").ToString();
 
         playerLevel = PlayerPrefs.GetInt("player level");
         playerNextLevel = PlayerPrefs.GetInt("player next level");
@@ -165,9 +165,9 @@ public class ResultPage : MonoBehaviour
     void CheckCompletedMissions()
     {
 
-        foreach(Missions result in onGoingMissionsList)
+        foreach(Missions mission in onGoingMissionsList)
         {   
-            Debug.Log(result.MissionToString());
+            Debug.Log(mission.MissionToString());
         }
 
         // The key's presence means completions are waiting to be animated. In that case
@@ -322,11 +322,11 @@ public class ResultPage : MonoBehaviour
                 PlayerPrefs.SetInt("completed missions counter", PlayerPrefs.GetInt("completed missions counter") - 1);
                 
                 
-                // Random.Range with int arguments excludes the upper bound, so id is always a
-                // valid index into missionsList.
-                int id = UnityEngine.Random.Range(0, missionsList.Count());
-                onGoingMissionsList.Add(missionsList[id]);
-                missionsList.RemoveAt(id);
+                // Random.Range with int arguments excludes the upper bound, so index always lies
+                // within missionsList.
+                int index = UnityEngine.Random.Range(0, missionsList.Count());
+                onGoingMissionsList.Add(missionsList[index]);
+                missionsList.RemoveAt(index);
 
                 // The key defaults to 1 when absent. After the first game, a finished mission goes
                 // back to the pool reset to 0 with double its target, so a target of 10 becomes
