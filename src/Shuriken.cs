@@ -16,7 +16,7 @@ public class Shuriken : MonoBehaviour
     Enemy enemy;
     string shapeName;
 
-    bool delay;
+    bool delayOver;
 
     public float speed = 15f;
 
@@ -38,7 +38,7 @@ public class Shuriken : MonoBehaviour
         game = GameObject.Find("Main Camera").GetComponent<Game>();
         player = GameObject.Find("Player").GetComponent<Player>();
         // The projectile is destroyed 1.5 s after spawning whether or not it hits, and stays
-        // hidden until WhaitForSeconds reactivates it.
+        // hidden until EndDelay reactivates it.
         Destroy(gameObject, 1.5f);
         gameObject.SetActive(false);
 
@@ -47,23 +47,23 @@ public class Shuriken : MonoBehaviour
         if(Time.timeScale == 0.5f)
         {
             speed = speed * 2;
-            Invoke("WhaitForSeconds", 0.1f);
+            Invoke("EndDelay", 0.1f);
         }
         else
         {
-            Invoke("WhaitForSeconds", 0.2f);
+            Invoke("EndDelay", 0.2f);
         }
     }
 
-    void WhaitForSeconds()
+    void EndDelay()
     {
-        delay = true;
+        delayOver = true;
         gameObject.SetActive(true);
     }
 
     void Update()
     {
-        if(delay)
+        if(delayOver)
         {
             transform.position = Vector3.MoveTowards(transform.position, enemy.transform.position, speed * Time.deltaTime);
             // Spins 1800 degrees per second of game time while it moves.
