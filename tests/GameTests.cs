@@ -22,7 +22,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G1_Tutorial_WalksThroughItsSteps()
+	public void Tutorial_WalksThroughItsSteps()
 	{
 		Start();
 		Do("click Main.OnPlayButtonClicked", "wait 2.5");
@@ -53,7 +53,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G2_Drawing_StrokeTakesTheColourOfItsClass()
+	public void Drawing_StrokeTakesTheColourOfItsClass()
 	{
 		Start("Game", veteran: true);
 		foreach (string p in Strokes["triangle up"].Split(' '))
@@ -68,7 +68,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G3_RegularRound_SpawnsAndAnnouncesMissions()
+	public void RegularRound_SpawnsAndAnnouncesMissions()
 	{
 		Start("Game", veteran: true);
 		Assert.Equal("Use 1 Super punch", game.missionCompletePanel.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
@@ -86,7 +86,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G4_Attack_RemovesMarksKillsAndCombos()
+	public void Attack_RemovesMarksKillsAndCombos()
 	{
 		Start("Game", veteran: true);
 		Enemy enemy = Spawn("triangle up", "vertical line");
@@ -121,7 +121,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G5_SuperPunch_ClearsEveryMark()
+	public void SuperPunch_ClearsEveryMark()
 	{
 		Start("Game", veteran: true);
 		Enemy a = Spawn("triangle up", "vertical line"), b = Spawn("triangle down");
@@ -143,7 +143,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G6_Boosts_GiveTheirEffectForTheirTime()
+	public void Boosts_GiveTheirEffectForTheirTime()
 	{
 		Start("Game", veteran: true);
 		MethodInfo generateBoost = typeof(Game).GetMethod("generateBoost", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -175,7 +175,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G7_Coins_CollectedLostOrPulledByMagnet()
+	public void Coins_CollectedLostOrPulledByMagnet()
 	{
 		Start("Game", veteran: true);
 		game.generateCoins();
@@ -194,7 +194,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G8_DamageAndDeath_SaveTheRoundAndShowResult()
+	public void DamageAndDeath_SaveTheRoundAndShowResult()
 	{
 		Start("Game", veteran: true, coins: 40);
 		player.immortal = true;
@@ -218,7 +218,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G9_PauseResumeRestartExit()
+	public void PauseResumeRestartExit()
 	{
 		Start("Game", veteran: true);
 		Do("click Game.PauseGame");
@@ -233,7 +233,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G10_Toggles_MuteMusicAndSound()
+	public void Toggles_MuteMusicAndSound()
 	{
 		Start("Game", veteran: true);
 		Do("toggle musicToggle", "toggle soundToggle");
@@ -244,7 +244,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void G11_UserGestures_AreRecognized()
+	public void UserGestures_AreRecognized()
 	{
 		Start("Main");
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "square.xml"),

@@ -7,7 +7,7 @@ using static Play;
 public class MainTests
 {
 	[Fact]
-	public void M1_FirstStart_SoundOnAndMenusHidden()
+	public void FirstStart_SoundOnAndMenusHidden()
 	{
 		Start();
 		Main main = Find<Main>();
@@ -17,7 +17,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M2_LaterStart_ShowsCurrenciesMissionsAndBoosts()
+	public void LaterStart_ShowsCurrenciesMissionsAndBoosts()
 	{
 		Start(veteran: true, coins: 300, diamonds: 5);
 		Main main = Find<Main>();
@@ -30,7 +30,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M3_Play_FadesMusicAndScene()
+	public void Play_FadesMusicAndScene()
 	{
 		Start();
 		AudioSource music = Find<Main>().GetComponent<AudioSource>();
@@ -47,7 +47,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M4_Panels_OpenAndCloseOrSlide()
+	public void Panels_OpenAndCloseOrSlide()
 	{
 		Start(veteran: true);
 		Main main = Find<Main>();
@@ -68,7 +68,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M5_SkipMission_CostsTwoDiamondsAndDoublesItsTarget()
+	public void SkipMission_CostsTwoDiamondsAndDoublesItsTarget()
 	{
 		Start(veteran: true, diamonds: 3);
 		Do("click Main.OnSkipMissionButton 1");
@@ -84,7 +84,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M6_BuyBoost_RaisesLevelAndDoublesPrice()
+	public void BuyBoost_RaisesLevelAndDoublesPrice()
 	{
 		Start(veteran: true, coins: 150);
 		Do("click Main.OnBuyBoostButton 1", "click Main.OnBuyBoostButton 1");
@@ -94,7 +94,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M7_BuyCoins_StoreAnswersUnpaid()
+	public void BuyCoins_StoreAnswersUnpaid()
 	{
 		Start(veteran: true, coins: 10);
 		Do("click Main.OnCoinsBuyButton 1000");
@@ -108,7 +108,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M8_BuyDiamonds_ForCoins()
+	public void BuyDiamonds_ForCoins()
 	{
 		Start(veteran: true, coins: 5000);
 		Do("click Main.OnDiamondsBuyButton 25", "click Main.OnDiamondsBuyButton 10");
@@ -117,7 +117,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M9_Toggles_SavedAndMuteMusic()
+	public void Toggles_SavedAndMuteMusic()
 	{
 		Start(veteran: true);
 		Assert.True(Find<Main>().GetComponent<AudioSource>().mute);
@@ -130,7 +130,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void M10_Language_LoadsSavesAndSetsFlag()
+	public void Language_LoadsSavesAndSetsFlag()
 	{
 		Start(veteran: true);
 		Do("click Main.OnLanguageButton", "click Main.OnLanguageButtonChanged es.json");
@@ -144,7 +144,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void S1_Store_InitializesAndRestoreIsNotSupported()
+	public void Store_InitializesAndRestoreIsNotSupported()
 	{
 		Start();
 		Find<IAPManager>().RestorePurchases();
@@ -152,7 +152,7 @@ public class MainTests
 	}
 
 	[Fact]
-	public void D1_Demo_StartFadesToScene()
+	public void Demo_StartFadesToScene()
 	{
 		Start("Demo");
 		Do("tap 50 1900", "wait 2.5");

@@ -16,7 +16,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R1_Results_ShowRoundCurrenciesLevelAndBoosts()
+	public void Results_ShowRoundCurrenciesLevelAndBoosts()
 	{
 		Start("Main", veteran: true, coins: 60, diamonds: 2);
 		PlayerPrefs.SetInt("result shurikens", 7);
@@ -31,7 +31,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R2_CompletedMissions_AreReplacedAndRaiseTheLevel()
+	public void CompletedMissions_AreReplacedAndRaiseTheLevel()
 	{
 		Start("Main", veteran: true);
 		PlayerPrefs.SetInt("player level counter", 2);
@@ -50,7 +50,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R2_FirstGame_FinishedMissionsLeaveThePool()
+	public void FirstGame_FinishedMissionsLeaveThePool()
 	{
 		Start("Main", veteran: true);
 		PlayerPrefs.SetInt("is first game", 1);
@@ -62,7 +62,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R3_SkipMission_CompletesItForTwoDiamonds()
+	public void SkipMission_CompletesItForTwoDiamonds()
 	{
 		Start("Result", veteran: true, diamonds: 5);
 		// The second tap comes while the first completion is still shown: it does nothing.
@@ -78,7 +78,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R4_BuyAndPanels_AsInMain()
+	public void BuyAndPanels_AsInMain()
 	{
 		Start("Result", veteran: true, coins: 2150);
 		Do("click ResultPage.OnBuyBoostButton 4", "click ResultPage.OnDiamondsBuyButton 10", "click ResultPage.OnDiamondsBuyButton 10", "click ResultPage.OnCoinsBuyButton 1000");
@@ -93,7 +93,7 @@ public class ResultTests
 	}
 
 	[Fact]
-	public void R5_HomeAndPlay_LeadToTheirScenes()
+	public void HomeAndPlay_LeadToTheirScenes()
 	{
 		Start("Result", veteran: true);
 		Do("click ResultPage.OnHomeButtonClicked", "wait 2.5");
